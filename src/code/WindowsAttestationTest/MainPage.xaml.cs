@@ -1,0 +1,34 @@
+using System;
+
+using Windows.UI.Xaml;
+using Windows.UI.Xaml.Controls;
+
+namespace WindowsAttestationTest
+{
+    public sealed partial class MainPage : Page
+    {
+        public MainPage()
+        {
+            this.InitializeComponent();
+        }
+
+        private async void Button_Click_Start(object sender, RoutedEventArgs e)
+        {
+            var textBox = ResultBox;
+            string strText = textBox.Text;
+
+            // Set hello keys.
+            string textOutput = await HelloHelper.SetHelloKeys();
+            textBox.Text = strText + textOutput;
+        }
+
+        private async void Button_Click_Clear(object sender, RoutedEventArgs e)
+        {
+            var textBox = ResultBox;
+            string strText = textBox.Text;
+
+            string textOutput = await HelloHelper.DeleteHelloKey();
+            textBox.Text = strText + textOutput;
+        }
+    }
+}
