@@ -28,32 +28,23 @@ namespace Windows.Security.Credentials
 
         public static Task<KeyCredentialRetrievalResult> OpenAsync(string name)
         {
-            lock (keys)
-            {
-                return Task.FromResult(keys.TryGetValue(name, out KeyCredential key)
-                    ? new KeyCredentialRetrievalResult(KeyCredentialStatus.Success, key)
-                    : new KeyCredentialRetrievalResult(KeyCredentialStatus.NotFound, null));
-            }
+            return Task.FromResult(keys.TryGetValue(name, out KeyCredential key)
+                ? new KeyCredentialRetrievalResult(KeyCredentialStatus.Success, key)
+                : new KeyCredentialRetrievalResult(KeyCredentialStatus.NotFound, null));
         }
 
         public static Task<KeyCredentialRetrievalResult> RequestCreateAsync(string name, KeyCredentialCreationOption option)
         {
             var key = new KeyCredential();
-            lock (keys)
-            {
-                keys[name] = key;
-            }
+            keys[name] = key;
             return Task.FromResult(new KeyCredentialRetrievalResult(KeyCredentialStatus.Success, key));
         }
 
         public static Task DeleteAsync(string name)
         {
-            lock (keys)
+            if (!keys.Remove(name))
             {
-                if (!keys.Remove(name))
-                {
-                    throw new KeyNotFoundException($"No Hello key named {name}.");
-                }
+                throw new KeyNotFoundException($"No Hello key named {name}.");
             }
             return Task.CompletedTask;
         }
