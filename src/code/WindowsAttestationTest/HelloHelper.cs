@@ -33,9 +33,7 @@ namespace WindowsAttestationTest
                         if (attestation_result.Status.Equals(KeyCredentialAttestationStatus.Success))
                         {
                             var publicKey = kcr.Credential.RetrievePublicKey();
-
-                            var dataToSign = publicKey;
-                            KeyCredentialOperationResult keyResult = await kcr.Credential.RequestSignAsync(dataToSign);
+                            KeyCredentialOperationResult keyResult = await kcr.Credential.RequestSignAsync(publicKey);
                             strOutput.AppendLine($"{DateTime.Now.TimeOfDay.ToString()} PublicKeySignStatus::{keyResult.Status.ToString()}");
                             if (keyResult.Status.Equals(KeyCredentialStatus.Success))
                             {
