@@ -14,21 +14,19 @@ namespace WindowsAttestationTest
 
         private async void Button_Click_Start(object sender, RoutedEventArgs e)
         {
-            var textBox = ResultBox;
-            string strText = textBox.Text;
+            string strText = ResultBox.Text;
 
             // Set hello keys.
             string textOutput = await HelloHelper.SetHelloKeys();
-            textBox.Text = strText + textOutput;
+            ResultBox.Text = strText + textOutput;
         }
 
         private async void Button_Click_Clear(object sender, RoutedEventArgs e)
         {
-            var textBox = ResultBox;
-            string strText = textBox.Text;
+            string strText = ResultBox.Text;
 
             string textOutput = await HelloHelper.DeleteHelloKey();
-            textBox.Text = strText + textOutput;
+            ResultBox.Text = strText + textOutput;
         }
     }
 }
